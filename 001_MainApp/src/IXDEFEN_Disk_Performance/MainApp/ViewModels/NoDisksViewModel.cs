@@ -1,0 +1,12 @@
+using Caliburn.Micro;
+
+namespace MainApp.ViewModels
+{
+    class NoDisksViewModel : Screen
+    {
+        public NoDisksViewModel()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace MainApp.Messages
+{
+    class DiskPerformanceSettingChangedExternally
+    {
+        public DiskPerformanceSettingChangedExternally(string deviceID)
+        {
+            DeviceID = deviceID;
+        }
+
+        public string DeviceID { get; }
+    }
+}

@@ -1,0 +1,14 @@
+using StorageItems;
+
+namespace MainApp.Messages
+{
+    class StorageItemArrived
+    {
+        public StorageItemArrived(IStorageItem storageItem)
+        {
+            StorageItem = storageItem;
+        }
+
+        public IStorageItem StorageItem { get; }
+    }
+}

@@ -1,0 +1,14 @@
+using StorageItems;
+
+namespace MainApp.Messages
+{
+    class StorageItemDeparted
+    {
+        public StorageItemDeparted(IStorageItem storageItem)
+        {
+            StorageItem = storageItem;
+        }
+
+        public IStorageItem StorageItem { get; }
+    }
+}

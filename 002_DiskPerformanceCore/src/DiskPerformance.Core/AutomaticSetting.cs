@@ -1,0 +1,10 @@
+namespace Core
+{
+    public enum AutomaticSetting
+    {
+        Ask,
+        Ignore,
+        BetterPerformance,
+        QuickerRemoval
+    }
+}

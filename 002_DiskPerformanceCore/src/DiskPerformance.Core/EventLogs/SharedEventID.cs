@@ -1,0 +1,10 @@
+namespace EventLogs
+{
+    internal enum SharedEventID
+    {
+        Undefined,
+        DiskSettingChangeSucceeded,
+        DiskSettingChangeFailed,
+        AutomaticDiskSettingIgnored
+    }
+}

@@ -1,0 +1,9 @@
+namespace Core
+{
+    public enum PerformanceSetting
+    {
+        Undefined,
+        BetterPerformance,
+        QuickerRemoval
+    }
+}

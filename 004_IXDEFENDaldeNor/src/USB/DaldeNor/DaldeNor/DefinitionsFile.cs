@@ -1,0 +1,7 @@
+namespace IXDEFEN.DaldeNor
+{
+    internal static class DefinitionsFile
+    {
+        public static IDefinitionsFile Open() => new ResourceDefinitionsFile();
+    }
+}

@@ -1,0 +1,16 @@
+using Core;
+using IXDEFEN.Devices.Storage;
+using IXDEFEN.DaldeNor;
+using System.Collections.Generic;
+
+namespace StorageItems
+{
+    public interface IStorageItem
+    {
+        string FriendlyName { get; }
+        PerformanceSetting GetPeformanceSetting();
+        IEnumerable<IDisk> Disks { get; }
+        IEnumerable<ISlot> Slots { get; }
+        System.Uri IconUri { get; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace EventLogs
+{
+	internal enum SharedEventID
+	{
+		Undefined = 0,
+		DiskSettingChangeSucceeded,
+		DiskSettingChangeFailed,
+		AutomaticDiskSettingIgnored
+	}
+}

@@ -1,0 +1,53 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using IXDEFEN.Devices;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace DiskPerformance.Tests
+{
+	/// <summary>A temp copy of stubs/devices.xml, named by IXDEFEN_DEVICES for this process and the programs it starts.</summary>
+	public class Machine : IDisposable
+	{
+		public const string SystemDisk = @"SCSI\DISK&VEN_&PROD_SAMSUNG_SSD_860\4&1F3A2B&0&000000";
+		public const string SataDisk = @"SCSI\DISK&VEN_WDC&PROD_WD20EZRZ\4&1F3A2B&0&010000";
+		public const string UsbDisk = @"USBSTOR\DISK&VEN_SANDISK&PROD_ULTRA&REV_1.00\4C530001230802115283&0";
+
+		public Machine()
+		{
+			Folder = Path.Combine(Path.GetTempPath(), "ixdefen-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Folder);
+			FilePath = Path.Combine(Folder, "devices.xml");
+			File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "devices.xml"), FilePath);
+			Environment.SetEnvironmentVariable("IXDEFEN_DEVICES", FilePath);
+			Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + Path.Combine(Folder, "eventlog"));
+		}
+
+		public string Folder { get; }
+		public string FilePath { get; }
+
+		public XElement Device(string instanceID) =>
+			XDocument.Load(FilePath).Descendants("Device").Single(e => (string)e.Attribute("InstanceID") == instanceID);
+
+		public void Edit(Action<XElement> edit)
+		{
+			var document = XDocument.Load(FilePath);
+			edit(document.Root);
+			document.Save(FilePath);
+		}
+
+		public static IDeviceInterface DiskInterface(string instanceID)
+		{
+			Assert.True(new LocalDeviceProvider().Devices.TryGet(instanceID, out var device));
+			Assert.True(device.TryGetInterface(DeviceInterfaceClasses.GUID_DEVINTERFACE_DISK, out var diskInterface));
+			return diskInterface;
+		}
+
+		public string EventLog() => string.Join("\n", Directory.GetFiles(Path.Combine(Folder, "eventlog"), "*.log", SearchOption.AllDirectories).Select(File.ReadAllText));
+
+		public void Dispose() => Directory.Delete(Folder, true);
+	}
+}

@@ -39,6 +39,27 @@ namespace DiskPerformance.Tests
 			document.Save(FilePath);
 		}
 
+		/// <summary>Plugs in a disk: a device with a disk interface and a disk, hot-pluggable or not.</summary>
+		public void AddDisk(string instanceID, int number, bool removableMedia, bool hotplug, params XElement[] properties) => Edit(root => root.Add(
+			new XElement("Device", new XAttribute("InstanceID", instanceID), new XAttribute("Class", "GUID_DEVCLASS_DISKDRIVE"), new XAttribute("FriendlyName", "Disk " + number),
+				new XElement("Property", new XAttribute("Key", "DEVPKEY_Device_Capabilities"), new XAttribute("Value", removableMedia ? "Removable, RemovableMedia" : "Removable")),
+				properties,
+				new XElement("Interface", new XAttribute("Class", "GUID_DEVINTERFACE_DISK"), new XAttribute("Path", @"\\?\" + instanceID)),
+				new XElement("Disk", new XAttribute("Number", number), new XAttribute("Size", 1L << 36), new XAttribute("Ready", true), new XAttribute("DeviceHotplug", hotplug), new XAttribute("WriteCacheEnabled", !hotplug)))));
+
+		public void Remove(string instanceID) => Edit(root => root.Descendants("Device").Single(e => (string)e.Attribute("InstanceID") == instanceID).Remove());
+
+		public bool IsHotplug(string instanceID) => (bool)Device(instanceID).Element("Disk").Attribute("DeviceHotplug");
+
+		public static void Eventually(Func<bool> condition)
+		{
+			for (var wait = 0; !condition(); wait += 100)
+			{
+				Assert.True(wait < 10000, "Timed out.");
+				System.Threading.Thread.Sleep(100);
+			}
+		}
+
 		public static IDeviceInterface DiskInterface(string instanceID)
 		{
 			Assert.True(new LocalDeviceProvider().Devices.TryGet(instanceID, out var device));

@@ -18,8 +18,8 @@ namespace Core
             {
                 Int32 rawSettingValue;
 
-                if (diskInterface.Device.Properties.TryGetValue(PropertyKeys.DEVPKEY_IXDEFEN_DiskPerformance_ManualPerformanceSetting, out rawSettingValue)
-                    && rawSettingValue == (Int32) PerformanceSetting.Undefined)
+                if (isAutomaticRequest && diskInterface.Device.Properties.TryGetValue(PropertyKeys.DEVPKEY_IXDEFEN_DiskPerformance_ManualPerformanceSetting, out rawSettingValue)
+                    && rawSettingValue != (Int32) PerformanceSetting.Undefined)
                 {
                     EventLog.WriteEntry(eventSourceName, $"Ignoring automatic performance setting for manually-configured device {diskInterface.Device.FriendlyName}.", EventLogEntryType.Information, (Int32)SharedEventID.AutomaticDiskSettingIgnored, 0, instanceIdRawData);
                     return;

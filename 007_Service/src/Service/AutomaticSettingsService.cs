@@ -33,10 +33,10 @@ namespace ServiceApp.Services
 					var capabilities = deviceInterface.Device.Properties.GetValue<DeviceCapabilities>(PropertyKeys.DEVPKEY_Device_Capabilities);
 					var setting = capabilities.HasFlag(DeviceCapabilities.RemovableMedia) ? settings.RemovableMedia : settings.FixedMedia;
 
-					if ((setting == AutomaticSetting.Performance) ||
-						(setting == AutomaticSetting.Safety))
+					if ((setting == AutomaticSetting.BetterPerformance) ||
+						(setting == AutomaticSetting.QuickerRemoval))
 					{
-						var performance = setting == AutomaticSetting.Performance ? PerformanceSetting.Performance : PerformanceSetting.Safety;
+						var performance = setting == AutomaticSetting.BetterPerformance ? PerformanceSetting.BetterPerformance : PerformanceSetting.QuickerRemoval;
 						DiskPerformanceSettingsService.SetValue(deviceInterface, performance, ServiceAppEventSource.Name, true);
 					}
 				}

@@ -13,6 +13,7 @@ namespace IXDEFEN.Devices
 	public interface IDeviceProvider : IDisposable, IStartable
 	{
 		DeviceCollection Devices { get; }
+		IDeviceInterfaceEventsSource CreateDeviceInterfaceEventsSource(Guid interfaceClassGuid);
 	}
 
 	public interface IDeviceClass
@@ -47,6 +48,8 @@ namespace IXDEFEN.Devices
 		}
 
 		public DeviceCollection Devices { get; }
+
+		public IDeviceInterfaceEventsSource CreateDeviceInterfaceEventsSource(Guid interfaceClassGuid) => new DeviceInterfaceEventsSource(_file, interfaceClassGuid);
 
 		public void Start()
 		{

@@ -10,14 +10,15 @@ namespace IXDEFEN.Devices
 {
 	internal class MachineFile
 	{
-		private readonly string _path;
 		private string _text;
 		private XDocument _document;
 
 		public MachineFile(string path)
 		{
-			_path = path ?? throw new InvalidOperationException("IXDEFEN_DEVICES names no machine file.");
+			Path = path ?? throw new InvalidOperationException("IXDEFEN_DEVICES names no machine file.");
 		}
+
+		public string Path { get; }
 
 		public static MachineFile FromEnvironment() => new MachineFile(Environment.GetEnvironmentVariable("IXDEFEN_DEVICES"));
 
@@ -40,12 +41,14 @@ namespace IXDEFEN.Devices
 
 		public void Change(Action<XElement> change)
 		{
+			// One change at a time in this process, each on the file as it is now.
+			lock (typeof(MachineFile))
 			lock (this)
 			{
 				change(Root);
-				var temp = _path + "." + Guid.NewGuid().ToString("N");
+				var temp = Path + "." + Guid.NewGuid().ToString("N");
 				_document.Save(temp);
-				File.Replace(temp, _path, null);
+				File.Replace(temp, Path, null);
 				_text = ReadText();
 			}
 		}
@@ -68,7 +71,7 @@ namespace IXDEFEN.Devices
 			{
 				try
 				{
-					return File.ReadAllText(_path);
+					return File.ReadAllText(Path);
 				}
 				catch (IOException) when (attempt < 20)
 				{

@@ -45,9 +45,9 @@ namespace DiskPerformance.Tests
 			Machine.Eventually(() => !_machine.IsHotplug(Fixed) && _machine.IsHotplug(Removable));
 			Assert.Equal(PerformanceSetting.BetterPerformance, DiskPerformanceSettingsService.GetValue(Machine.DiskInterface(Fixed)));
 			Assert.Equal(PerformanceSetting.QuickerRemoval, DiskPerformanceSettingsService.GetValue(Machine.DiskInterface(Removable)));
+			Machine.Eventually(() => _machine.EventLog().Contains("Automatically changed performance setting to QuickerRemoval for Disk 4."));
 			Machine.DiskInterface(Removable).Device.Properties.TryGetValue(IXDEFEN.Devices.PropertyKeys.DEVPKEY_IXDEFEN_DiskPerformance_AutomaticPerformanceSetting, out int automatic);
 			Assert.Equal((int)PerformanceSetting.QuickerRemoval, automatic);
-			Machine.Eventually(() => _machine.EventLog().Contains("Automatically changed performance setting to QuickerRemoval for Disk 4."));
 		}
 
 		[Fact]

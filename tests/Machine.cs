@@ -39,13 +39,12 @@ namespace DiskPerformance.Tests
 			document.Save(FilePath);
 		}
 
-		/// <summary>Plugs in a disk: a device with a disk interface and a disk, hot-pluggable or not.</summary>
-		public void AddDisk(string instanceID, int number, bool removableMedia, bool hotplug, params XElement[] properties) => Edit(root => root.Add(
+		/// <summary>A disk to plug in: a device with a disk interface and a disk, hot-pluggable or not.</summary>
+		public static XElement NewDisk(string instanceID, int number, bool removableMedia, bool hotplug) =>
 			new XElement("Device", new XAttribute("InstanceID", instanceID), new XAttribute("Class", "GUID_DEVCLASS_DISKDRIVE"), new XAttribute("FriendlyName", "Disk " + number),
 				new XElement("Property", new XAttribute("Key", "DEVPKEY_Device_Capabilities"), new XAttribute("Value", removableMedia ? "Removable, RemovableMedia" : "Removable")),
-				properties,
 				new XElement("Interface", new XAttribute("Class", "GUID_DEVINTERFACE_DISK"), new XAttribute("Path", @"\\?\" + instanceID)),
-				new XElement("Disk", new XAttribute("Number", number), new XAttribute("Size", 1L << 36), new XAttribute("Ready", true), new XAttribute("DeviceHotplug", hotplug), new XAttribute("WriteCacheEnabled", !hotplug)))));
+				new XElement("Disk", new XAttribute("Number", number), new XAttribute("Size", 1L << 36), new XAttribute("Ready", true), new XAttribute("DeviceHotplug", hotplug), new XAttribute("WriteCacheEnabled", !hotplug)));
 
 		public void Remove(string instanceID) => Edit(root => root.Descendants("Device").Single(e => (string)e.Attribute("InstanceID") == instanceID).Remove());
 

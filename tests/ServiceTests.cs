@@ -39,8 +39,7 @@ namespace DiskPerformance.Tests
 		public void ArrivingDisksGetTheSettingOfTheirMedia()
 		{
 			Start("BetterPerformance", "QuickerRemoval");
-			_machine.AddDisk(Fixed, 3, removableMedia: false, hotplug: true);
-			_machine.AddDisk(Removable, 4, removableMedia: true, hotplug: false);
+			_machine.Edit(root => root.Add(Machine.NewDisk(Fixed, 3, removableMedia: false, hotplug: true), Machine.NewDisk(Removable, 4, removableMedia: true, hotplug: false)));
 
 			Machine.Eventually(() => !_machine.IsHotplug(Fixed) && _machine.IsHotplug(Removable));
 			Assert.Equal(PerformanceSetting.BetterPerformance, DiskPerformanceSettingsService.GetValue(Machine.DiskInterface(Fixed)));
@@ -54,8 +53,7 @@ namespace DiskPerformance.Tests
 		public void AskAndIgnoreLeaveArrivingDisksAlone()
 		{
 			Start("Ask", "Ignore");
-			_machine.AddDisk(Fixed, 3, removableMedia: false, hotplug: true);
-			_machine.AddDisk(Removable, 4, removableMedia: true, hotplug: false);
+			_machine.Edit(root => root.Add(Machine.NewDisk(Fixed, 3, removableMedia: false, hotplug: true), Machine.NewDisk(Removable, 4, removableMedia: true, hotplug: false)));
 
 			Thread.Sleep(1500);
 			Assert.True(_machine.IsHotplug(Fixed));

@@ -14,17 +14,20 @@ namespace IXDEFEN.NativeIO
 		public const int FILE_ANY_ACCESS = 0;
 		public const int FILE_READ_ACCESS = 1;
 		public const int FILE_WRITE_ACCESS = 2;
+		public const int ANY_ACCESS = FILE_ANY_ACCESS;
 	}
 
 	public static class FILE_DEVICE
 	{
 		public const int FILE_DEVICE_DISK = 0x07;
 		public const int FILE_DEVICE_MASS_STORAGE = 0x2d;
+		public const int USB = 0x22;
 	}
 
 	public static class METHOD
 	{
 		public const int METHOD_BUFFERED = 0;
+		public const int BUFFERED = METHOD_BUFFERED;
 	}
 
 	public static class Ioctl

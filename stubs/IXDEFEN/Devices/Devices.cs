@@ -13,7 +13,9 @@ namespace IXDEFEN.Devices
 	public interface IDeviceProvider : IDisposable, IStartable
 	{
 		DeviceCollection Devices { get; }
+		DeviceClassCollection DeviceClasses { get; }
 		IDeviceInterfaceEventsSource CreateDeviceInterfaceEventsSource(Guid interfaceClassGuid);
+		IDeviceEventsSource CreateDeviceEventsSource();
 	}
 
 	public interface IDeviceClass
@@ -27,6 +29,14 @@ namespace IXDEFEN.Devices
 		string FriendlyName { get; }
 		IDeviceClass Class { get; }
 		IEnumerable<string> HardwareIDs { get; }
+		string VendorID { get; }
+		string ProductID { get; }
+		string SubsystemID { get; }
+		IDevice Parent { get; }
+		IEnumerable<IDevice> Children { get; }
+		IDevice Child(Func<IDevice, bool> predicate);
+		IDevice Descendent(Func<IDevice, bool> predicate);
+		bool HasDescendent(Func<IDevice, bool> predicate);
 		DeviceProperties Properties { get; }
 		bool TryGetInterface(Guid interfaceClassGuid, out IDeviceInterface deviceInterface);
 	}
@@ -45,9 +55,16 @@ namespace IXDEFEN.Devices
 		public LocalDeviceProvider()
 		{
 			Devices = new DeviceCollection(_file);
+			DeviceClasses = new DeviceClassCollection(_file);
 		}
 
+		internal MachineFile File => _file;
+
 		public DeviceCollection Devices { get; }
+
+		public DeviceClassCollection DeviceClasses { get; }
+
+		public IDeviceEventsSource CreateDeviceEventsSource() => new DeviceEventsSource(_file);
 
 		public IDeviceInterfaceEventsSource CreateDeviceInterfaceEventsSource(Guid interfaceClassGuid) => new DeviceInterfaceEventsSource(_file, interfaceClassGuid);
 
@@ -74,6 +91,28 @@ namespace IXDEFEN.Devices
 			var element = _file.FindDevice(instanceID);
 			device = element == null ? null : new Device(_file, element);
 			return device != null;
+		}
+
+		public IEnumerable<IDevice> GetMembersOfClass(IDeviceClass deviceClass) => _file.Root.Descendants("Device")
+			.Where(e => e.Attribute("Class") != null && MachineFile.ParseGuid((string)e.Attribute("Class")) == deviceClass.ClassGuid)
+			.Select(e => new Device(_file, e)).ToList();
+	}
+
+	/// <summary>The device classes that the machine's devices belong to.</summary>
+	public class DeviceClassCollection
+	{
+		private readonly MachineFile _file;
+
+		internal DeviceClassCollection(MachineFile file)
+		{
+			_file = file;
+		}
+
+		public bool TryGet(Guid classGuid, out IDeviceClass deviceClass)
+		{
+			var found = _file.Root.Descendants("Device").Any(e => e.Attribute("Class") != null && MachineFile.ParseGuid((string)e.Attribute("Class")) == classGuid);
+			deviceClass = found ? new DeviceClass(classGuid) : null;
+			return found;
 		}
 	}
 
@@ -110,7 +149,15 @@ namespace IXDEFEN.Devices
 		public string FriendlyName => (string)Element.Attribute("FriendlyName");
 		public IDeviceClass Class => DeviceClass.From(Element.Attribute("Class"));
 		public IEnumerable<string> HardwareIDs => ((string)Element.Attribute("HardwareIDs") ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+		public string VendorID => (string)Element.Attribute("VendorID");
+		public string ProductID => (string)Element.Attribute("ProductID");
+		public string SubsystemID => (string)Element.Attribute("SubsystemID");
 		public DeviceProperties Properties => new DeviceProperties(this);
+		public IDevice Parent => Element.Parent?.Name == "Device" ? new Device(_file, Element.Parent) : null;
+		public IEnumerable<IDevice> Children => Element.Elements("Device").Select(e => new Device(_file, e)).ToList();
+		public IDevice Child(Func<IDevice, bool> predicate) => Children.FirstOrDefault(predicate);
+		public IDevice Descendent(Func<IDevice, bool> predicate) => Element.Descendants("Device").Select(e => new Device(_file, e)).FirstOrDefault(predicate);
+		public bool HasDescendent(Func<IDevice, bool> predicate) => Descendent(predicate) != null;
 
 		public bool TryGetInterface(Guid interfaceClassGuid, out IDeviceInterface deviceInterface)
 		{

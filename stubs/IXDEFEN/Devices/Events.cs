@@ -1,6 +1,7 @@
 // Stand-in for the maker's IXDEFEN.Devices library: event sources. Windows raises these on plug and play
 // notifications; here each source polls the machine file and raises them for what appeared or disappeared.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Xml.Linq;
@@ -11,6 +12,22 @@ namespace IXDEFEN.Devices
 	public interface IDeviceInterfaceEventsSource : IDisposable, IStartable
 	{
 		event EventHandler<DeviceInterfaceEventArgs> DeviceInterfaceArrived;
+	}
+
+	public interface IDeviceEventsSource : IDisposable, IStartable
+	{
+		event EventHandler<DeviceEventArgs> DeviceStarted;
+		event EventHandler<DeviceEventArgs> DeviceRemoved;
+	}
+
+	public class DeviceEventArgs : EventArgs
+	{
+		internal DeviceEventArgs(IDevice device)
+		{
+			Device = device;
+		}
+
+		public IDevice Device { get; }
 	}
 
 	public class DeviceInterfaceEventArgs : EventArgs
@@ -24,14 +41,14 @@ namespace IXDEFEN.Devices
 	}
 
 	/// <summary>Compares the machine file with what it was at the last look, every tenth of a second after Start.</summary>
-	internal abstract class MachineEventsSource : Disposable, IStartable
+	public abstract class MachineEventsSource : Disposable, IStartable
 	{
 		private readonly object _lock = new object();
 		private readonly MachineFile _file;
 		private Timer _timer;
 		private XElement _before;
 
-		protected MachineEventsSource(MachineFile file)
+		private protected MachineEventsSource(MachineFile file)
 		{
 			// The source reads a file of its own, which nothing changes in place: a change that this process makes
 			// is seen as one from any other. The devices that it hands on belong to the provider's file.
@@ -39,7 +56,7 @@ namespace IXDEFEN.Devices
 			_file = new MachineFile(file.Path);
 		}
 
-		protected MachineFile File { get; }
+		private protected MachineFile File { get; }
 
 		public void Start()
 		{
@@ -70,7 +87,14 @@ namespace IXDEFEN.Devices
 			}
 		}
 
-		protected abstract void Compare(XElement before, XElement after);
+		private protected abstract void Compare(XElement before, XElement after);
+
+		/// <summary>The elements named <paramref name="name"/> that one snapshot has and the other has not, by the key given.</summary>
+		private protected static IEnumerable<XElement> Missing(XElement from, XElement other, string name, Func<XElement, string> key)
+		{
+			var keys = new HashSet<string>(other.Descendants(name).Select(key), StringComparer.OrdinalIgnoreCase);
+			return from.Descendants(name).Where(e => !keys.Contains(key(e))).ToList();
+		}
 
 		protected override void Dispose(bool disposing)
 		{
@@ -89,13 +113,36 @@ namespace IXDEFEN.Devices
 
 		public event EventHandler<DeviceInterfaceEventArgs> DeviceInterfaceArrived;
 
-		protected override void Compare(XElement before, XElement after)
+		private protected override void Compare(XElement before, XElement after)
 		{
-			var known = before.Descendants("Interface").Where(IsOfClass).Select(e => ((string)e.Attribute("Path")).ToUpperInvariant()).ToList();
-			foreach (var element in after.Descendants("Interface").Where(IsOfClass).Where(e => !known.Contains(((string)e.Attribute("Path")).ToUpperInvariant())))
+			foreach (var element in Missing(after, before, "Interface", e => (string)e.Attribute("Path")).Where(IsOfClass))
 				DeviceInterfaceArrived?.Invoke(this, new DeviceInterfaceEventArgs(new DeviceInterface(new Device(File, element.Parent), element)));
 		}
 
 		private bool IsOfClass(XElement element) => MachineFile.ParseGuid((string)element.Attribute("Class")) == _interfaceClassGuid;
+	}
+}
+
+namespace IXDEFEN.Devices
+{
+	/// <summary>A device started: its element appeared in the file; removed: its element went.</summary>
+	internal class DeviceEventsSource : MachineEventsSource, IDeviceEventsSource
+	{
+		public DeviceEventsSource(MachineFile file) : base(file)
+		{
+		}
+
+		public event EventHandler<DeviceEventArgs> DeviceStarted;
+		public event EventHandler<DeviceEventArgs> DeviceRemoved;
+
+		private protected override void Compare(XElement before, XElement after)
+		{
+			foreach (var element in Missing(before, after, "Device", InstanceID))
+				DeviceRemoved?.Invoke(this, new DeviceEventArgs(new Device(File, element)));
+			foreach (var element in Missing(after, before, "Device", InstanceID))
+				DeviceStarted?.Invoke(this, new DeviceEventArgs(new Device(File, element)));
+		}
+
+		private static string InstanceID(XElement element) => (string)element.Attribute("InstanceID");
 	}
 }

@@ -54,7 +54,7 @@ namespace StorageItems
                 .Select(di => DiskPerformanceSettingsService.GetValue(di))
                 .Distinct()
                 .ToArray();
-            return settings.Count() == 1 ? settings.Single() : PerformanceSetting.Unknown;
+            return settings.Count() == 1 ? settings.Single() : PerformanceSetting.Undefined;
         }
 
         public override string ToString() => IxdefenDevice.ToString();

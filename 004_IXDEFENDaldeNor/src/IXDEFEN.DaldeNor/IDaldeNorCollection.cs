@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+
+namespace IXDEFEN.DaldeNor
+{
+	public interface IDaldeNorCollection : IEnumerable<IIxdefenDevice>
+	{
+	}
+}

@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using IXDEFEN.DaldeNor;
 using IXDEFEN.Devices;
+using IXDEFEN.Devices.Storage;
+using StorageItems;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -25,6 +29,8 @@ namespace DiskPerformance.Tests
 			Environment.SetEnvironmentVariable("IXDEFEN_DEVICES", FilePath);
 			Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + Path.Combine(Folder, "eventlog"));
 		}
+
+		private readonly List<IDisposable> _started = new List<IDisposable>();
 
 		public string Folder { get; }
 		public string FilePath { get; }
@@ -68,6 +74,25 @@ namespace DiskPerformance.Tests
 
 		public string EventLog() => string.Join("\n", Directory.GetFiles(Path.Combine(Folder, "eventlog"), "*.log", SearchOption.AllDirectories).Select(File.ReadAllText));
 
-		public void Dispose() => Directory.Delete(Folder, true);
+		/// <summary>The storage providers, created and started as the main program's start joins them.</summary>
+		public StorageItemProvider StartStorageItems()
+		{
+			var devices = new LocalDeviceProvider();
+			var storage = new StorageProvider(devices);
+			var ixdefen = new IxdefenDeviceProvider(devices);
+			var items = new StorageItemProvider(devices, storage, ixdefen);
+			_started.AddRange(new IDisposable[] { storage, ixdefen });
+			devices.Start();
+			storage.Start();
+			ixdefen.Start();
+			items.Start();
+			return items;
+		}
+
+		public void Dispose()
+		{
+			_started.ForEach(s => s.Dispose());
+			Directory.Delete(Folder, true);
+		}
 	}
 }

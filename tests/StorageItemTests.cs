@@ -4,7 +4,6 @@ using System.Xml.Linq;
 using Core;
 using IXDEFEN.DaldeNor;
 using IXDEFEN.Devices;
-using IXDEFEN.Devices.Storage;
 using Microsoft.Win32;
 using StorageItems;
 using Xunit;
@@ -18,28 +17,10 @@ namespace DiskPerformance.Tests
 
 		private readonly Machine _machine = new Machine();
 		private readonly LocalDeviceProvider _devices = new LocalDeviceProvider();
-		private StorageProvider _storage;
-		private IxdefenDeviceProvider _ixdefen;
 
-		public void Dispose()
-		{
-			_ixdefen?.Dispose();
-			_storage?.Dispose();
-			_machine.Dispose();
-		}
+		public void Dispose() => _machine.Dispose();
 
-		/// <summary>The providers, created and started as the main program's start joins them.</summary>
-		private StorageItemProvider Start()
-		{
-			_storage = new StorageProvider(_devices);
-			_ixdefen = new IxdefenDeviceProvider(_devices);
-			var items = new StorageItemProvider(_devices, _storage, _ixdefen);
-			_devices.Start();
-			_storage.Start();
-			_ixdefen.Start();
-			items.Start();
-			return items;
-		}
+		private StorageItemProvider Start() => _machine.StartStorageItems();
 
 		[Fact]
 		public void TheEnclosureIsOneItemWithItsDisksAndTheOtherDisksStandAlone()

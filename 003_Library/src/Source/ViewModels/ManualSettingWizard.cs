@@ -203,19 +203,19 @@ namespace PerformanceSettingsUI.ViewModels
 			var currentSetting = _storageItem.GetPeformanceSetting();
 			switch ( currentSetting)
 			{
-				case PerformanceSetting.Performance:
+				case PerformanceSetting.BetterPerformance:
 					Title = string.Format( "{0} is configured for better performance", _storageItem.FriendlyName);
 					BetterPerformanceTitle = "Keep better performance";
 					QuickerRemovalTitle = "Change to quicker removal";
 					break;
 
-				case PerformanceSetting.Removal:
+				case PerformanceSetting.QuickerRemoval:
 					Title = string.Format( "{0} is configured for quicker removal", _storageItem.FriendlyName);
 					BetterPerformanceTitle = "Change to better performance";
 					QuickerRemovalTitle = "Keep quicker removal";
 					break;
 
-				case PerformanceSetting.Mixed:
+				case PerformanceSetting.Undefined:
 					Title = string.Format( "{0} is configured with multiple performance settings", _storageItem.FriendlyName);
 					BetterPerformanceTitle = "Change to better performance";
 					QuickerRemovalTitle = "Change to quicker removal";
@@ -225,12 +225,12 @@ namespace PerformanceSettingsUI.ViewModels
 					throw new InvalidOperationException();
 			}
 
-			if ( currentSetting == PerformanceSetting.Removal)
+			if ( currentSetting == PerformanceSetting.QuickerRemoval)
 			{
 				IsQuickerRemovalChecked = true;
 			}
 			else
-			if ( currentSetting == PerformanceSetting.Performance)
+			if ( currentSetting == PerformanceSetting.BetterPerformance)
 			{
 				IsBetterPerformanceChecked = true;
 			}
@@ -240,7 +240,7 @@ namespace PerformanceSettingsUI.ViewModels
 		{
 			args.Cancel = true;
 
-			_context.Navigator.NavigateTo( new ProgressPageViewModel( _eventAggregator, _wizard, _storageItem, IsBetterPerformanceChecked ? PerformanceSetting.Performance : PerformanceSetting.Removal));
+			_context.Navigator.NavigateTo( new ProgressPageViewModel( _eventAggregator, _wizard, _storageItem, IsBetterPerformanceChecked ? PerformanceSetting.BetterPerformance : PerformanceSetting.QuickerRemoval));
 		}
 
 		private readonly IEventAggregator _eventAggregator;

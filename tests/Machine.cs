@@ -33,6 +33,8 @@ namespace DiskPerformance.Tests
 		private readonly List<IDisposable> _started = new List<IDisposable>();
 
 		public string Folder { get; }
+		public StorageProvider Storage { get; private set; }
+		public IxdefenDeviceProvider Ixdefen { get; private set; }
 		public string FilePath { get; }
 
 		public XElement Device(string instanceID) =>
@@ -78,13 +80,13 @@ namespace DiskPerformance.Tests
 		public StorageItemProvider StartStorageItems()
 		{
 			var devices = new LocalDeviceProvider();
-			var storage = new StorageProvider(devices);
-			var ixdefen = new IxdefenDeviceProvider(devices);
-			var items = new StorageItemProvider(devices, storage, ixdefen);
-			_started.AddRange(new IDisposable[] { storage, ixdefen });
+			Storage = new StorageProvider(devices);
+			Ixdefen = new IxdefenDeviceProvider(devices);
+			var items = new StorageItemProvider(devices, Storage, Ixdefen);
+			_started.AddRange(new IDisposable[] { Storage, Ixdefen });
 			devices.Start();
-			storage.Start();
-			ixdefen.Start();
+			Storage.Start();
+			Ixdefen.Start();
 			items.Start();
 			return items;
 		}

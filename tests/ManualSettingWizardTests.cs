@@ -21,7 +21,7 @@ namespace DiskPerformance.Tests
 
 		public void Dispose() => _machine.Dispose();
 
-		public Task HandleAsync(PerformanceSettingChanged message, CancellationToken cancellationToken)
+		Task IHandle<PerformanceSettingChanged>.HandleAsync(PerformanceSettingChanged message, CancellationToken cancellationToken)
 		{
 			_published = message;
 			return Task.CompletedTask;
@@ -32,7 +32,7 @@ namespace DiskPerformance.Tests
 		{
 			var item = _machine.StartStorageItems().StorageItems.Single(i => i.FriendlyName == "SanDisk Ultra USB Device");
 			var wizard = (WizardWindowViewModel)new ManualSettingWizard.Factory(_eventAggregator).CreateViewModel(item);
-			wizard.ActivateAsync().Wait();
+			wizard.ActivateAsync().GetAwaiter().GetResult();
 			Machine.Eventually(() => !wizard.IsBusy);
 			return (item, wizard, Assert.IsType<SettingsPageViewModel>(wizard.CurrentPage));
 		}

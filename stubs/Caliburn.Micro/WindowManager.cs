@@ -15,7 +15,8 @@ namespace Caliburn.Micro
 		Task ShowWindowAsync(object rootModel);
 	}
 
-	/// <summary>Finds and binds views: A.ViewModels.NameViewModel is shown by A.Views.NameView of the same assembly.
+	/// <summary>Finds and binds views: A.ViewModels.NameViewModel is shown by A.Views.NameView of the same assembly,
+	/// or else by the view of its base class.
 	/// A ContentControl with View.Model set shows that model through its view.</summary>
 	public static class View
 	{
@@ -28,10 +29,14 @@ namespace Caliburn.Micro
 
 		public static FrameworkElement Create(object model)
 		{
-			var modelType = model.GetType();
-			var viewName = modelType.FullName.Replace(".ViewModels.", ".Views.");
-			viewName = viewName.Substring(0, viewName.Length - "Model".Length);
-			var viewType = modelType.Assembly.GetType(viewName) ?? throw new InvalidOperationException("No view found for " + modelType.FullName);
+			Type viewType = null;
+			for (var modelType = model.GetType(); viewType == null && modelType != typeof(object); modelType = modelType.BaseType)
+			{
+				var viewName = modelType.FullName.Replace(".ViewModels.", ".Views.");
+				viewType = modelType.Assembly.GetType(viewName.Substring(0, viewName.Length - "Model".Length));
+			}
+			if (viewType == null)
+				throw new InvalidOperationException("No view found for " + model.GetType().FullName);
 
 			var view = (FrameworkElement)Activator.CreateInstance(viewType);
 			view.DataContext = model;

@@ -1,7 +1,8 @@
 // Stand-in for the maker's IXDEFEN.Wizards library: a wizard window that pages through IPage view models.
 // Each page shown gets Initialize(context), then its context's Activated; the context's navigator holds the
 // page's own Back, Finish and Cancel elements. Invoking an element raises Invoking (cancellable), then
-// Invoked, then does its work: Back returns to the page before, Finish and Cancel close the wizard.
+// Invoked, then does its work: Back returns to the page before, Finish goes on to the next of Pages ("Next")
+// or closes the wizard on the last, Cancel closes it.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -86,10 +87,12 @@ namespace IXDEFEN.Wizards
 
 	public class NavigationElements
 	{
-		internal NavigationElements(WizardWindowViewModel wizard, bool canGoBack)
+		internal NavigationElements(WizardWindowViewModel wizard, bool canGoBack, IPage nextPage)
 		{
 			Back = new NavigationElement("Back", canGoBack ? NavigationElementState.Enabled : NavigationElementState.Invisible, wizard.GoBack);
-			Finish = new NavigationElement("Finish", NavigationElementState.Enabled, () => wizard.TryCloseAsync(true));
+			Finish = nextPage != null
+				? new NavigationElement("Next", NavigationElementState.Enabled, () => wizard.NavigateTo(nextPage))
+				: new NavigationElement("Finish", NavigationElementState.Enabled, () => wizard.TryCloseAsync(true));
 			Cancel = new NavigationElement("Cancel", NavigationElementState.Enabled, () => wizard.TryCloseAsync(false));
 		}
 
@@ -102,10 +105,10 @@ namespace IXDEFEN.Wizards
 	{
 		private readonly WizardWindowViewModel _wizard;
 
-		internal Navigator(WizardWindowViewModel wizard, bool canGoBack)
+		internal Navigator(WizardWindowViewModel wizard, bool canGoBack, IPage nextPage)
 		{
 			_wizard = wizard;
-			Elements = new NavigationElements(wizard, canGoBack);
+			Elements = new NavigationElements(wizard, canGoBack, nextPage);
 		}
 
 		public NavigationElements Elements { get; }
@@ -186,7 +189,8 @@ namespace IXDEFEN.Wizards.ViewModels
 
 		private void Show(IPage page)
 		{
-			var context = new PageContext(new Navigator(this, _history.Count > 0));
+			var next = Pages.IndexOf(page) + 1;
+			var context = new PageContext(new Navigator(this, _history.Count > 0, next > 0 && next < Pages.Count ? Pages[next] : null));
 			page.Initialize(context);
 			Navigator = context.Navigator;
 			CurrentPage = page;

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using IXDEFEN.Core;
+using IXDEFEN.Devices.Storage.PhysicalDisks;
 
 namespace IXDEFEN.Devices.Storage
 {
@@ -108,7 +109,10 @@ namespace IXDEFEN.Devices.Storage
 		private static bool Changed(XElement before, XElement after, params string[] attributes) =>
 			attributes.Any(a => (string)before.Attribute(a) != (string)after.Attribute(a));
 	}
+}
 
+namespace IXDEFEN.Devices.Storage.PhysicalDisks
+{
 	/// <summary>A device's &lt;Disk&gt;: the disk is the device, and equal to another for the same device.</summary>
 	internal class Disk : IDisk
 	{

@@ -184,7 +184,7 @@ namespace MainApp.ViewModels
 
                 if (setting == PerformanceSetting.BetterPerformance)
                     this.CurrentSetting = "Better performance";
-                else if (setting == PerformanceSetting.QuickRemoval)
+                else if (setting == PerformanceSetting.QuickerRemoval)
                     this.CurrentSetting = "Quicker removal";
             }
             catch

@@ -44,7 +44,15 @@ namespace DiskPerformance.Tests
 			return new StorageListViewModel(_eventAggregator, _items, itemFactory);
 		}
 
-		private static StorageItemViewModel Item(StorageListViewModel list, string title) => list.Items.Single(i => i.Title == title);
+		/// <summary>Reads the view models on the UI thread, where they change.</summary>
+		private static T OnUIThread<T>(Func<T> read)
+		{
+			var value = default(T);
+			Execute.OnUIThread(() => value = read());
+			return value;
+		}
+
+		private static StorageItemViewModel Item(StorageListViewModel list, string title) => OnUIThread(() => list.Items.Single(i => i.Title == title));
 
 		[Fact]
 		public async Task TheListShowsSupportedItemsAndFollowsArrivalsDeparturesAndSettingChanges()
@@ -52,16 +60,16 @@ namespace DiskPerformance.Tests
 			var list = StartList();
 			await list.PopulateAsync();
 
-			Machine.Eventually(() => list.Items.All(i => i.CurrentSetting != null));
-			Assert.Equal(new[] { "IXDEFEN Dual Drive Dock", "SanDisk Ultra USB Device", "WDC WD20EZRZ-00Z5HB0" }, list.Items.Select(i => i.Title).OrderBy(t => t));
+			Machine.Eventually(() => OnUIThread(() => list.Items.All(i => i.CurrentSetting != null)));
+			Assert.Equal(new[] { "IXDEFEN Dual Drive Dock", "SanDisk Ultra USB Device", "WDC WD20EZRZ-00Z5HB0" }, OnUIThread(() => list.Items.Select(i => i.Title).OrderBy(t => t).ToList()));
 			Assert.Equal("Disks Bay 1, Bay 2 ｜ Backup (F:), Media (G:)", Item(list, "IXDEFEN Dual Drive Dock").Details);
 			Assert.Equal("57.3 GB ｜ SANDISK (E:)", Item(list, "SanDisk Ultra USB Device").Details);
 			Assert.Equal("Quicker removal", Item(list, "WDC WD20EZRZ-00Z5HB0").CurrentSetting);
 
 			_machine.Edit(root => root.Add(Machine.NewDisk(@"USBSTOR\DISK&VEN_KINGSTON&PROD_DT\0019E06B&0", 5, removableMedia: true, hotplug: false)));
-			Machine.Eventually(() => list.Items.Any(i => i.Title == "Disk 5" && i.CurrentSetting == "Better performance"));
+			Machine.Eventually(() => OnUIThread(() => list.Items.Any(i => i.Title == "Disk 5" && i.CurrentSetting == "Better performance")));
 			_machine.Remove(@"USBSTOR\DISK&VEN_KINGSTON&PROD_DT\0019E06B&0");
-			Machine.Eventually(() => list.Items.All(i => i.Title != "Disk 5"));
+			Machine.Eventually(() => OnUIThread(() => list.Items.All(i => i.Title != "Disk 5")));
 
 			DiskPerformanceSettingsService.SetValue(Machine.DiskInterface(Machine.UsbDisk), PerformanceSetting.BetterPerformance, "IXDEFEN Disk Performance Console", false);
 			_eventAggregator.PublishOnUIThreadAsync(new DiskPerformanceSettingChangedExternally(Machine.UsbDisk.ToLowerInvariant()));
@@ -86,7 +94,7 @@ namespace DiskPerformance.Tests
 			Assert.IsType<NoDisksViewModel>(main.ActiveItem);
 
 			_machine.Edit(root => root.Add(Machine.NewDisk(@"USBSTOR\DISK&VEN_KINGSTON&PROD_DT\0019E06B&0", 5, removableMedia: true, hotplug: false)));
-			Machine.Eventually(() => main.ActiveItem == list);
+			Machine.Eventually(() => OnUIThread(() => main.ActiveItem == list));
 			Assert.True(list.IsActive);
 		}
 

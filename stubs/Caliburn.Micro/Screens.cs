@@ -1,6 +1,6 @@
 // Stand-in for Caliburn.Micro (not served here): property change notification, screens and conductors.
-// UI-thread work goes through Execute, which runs inline until the WPF start hands it the dispatcher,
-// so view-model code runs without WPF.
+// UI-thread work goes through Execute, which runs it inline, one action at a time, until the WPF start hands
+// it the dispatcher, so view-model code runs without WPF.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -13,8 +13,15 @@ namespace Caliburn.Micro
 {
 	public static class Execute
 	{
-		/// <summary>Runs an action on the UI thread; set by the WPF start, inline until then.</summary>
-		public static Action<Action> Dispatcher { get; set; } = action => action();
+		private static readonly object UIThread = new object();
+
+		/// <summary>Runs an action on the UI thread; set by the WPF start. Until then actions run inline, one at a
+		/// time, as they would on a UI thread.</summary>
+		public static Action<Action> Dispatcher { get; set; } = action =>
+		{
+			lock (UIThread)
+				action();
+		};
 
 		public static void OnUIThread(Action action) => Dispatcher(action);
 	}

@@ -53,9 +53,10 @@ namespace Caliburn.Micro
 
 	public class Screen : PropertyChangedBase
 	{
+		private bool _isInitialized;
+
 		public bool IsActive { get; private set; }
 
-		public bool IsInitialized { get; private set; }
 
 		/// <summary>Raised when the screen is deactivated; WasClosed when it was closed (TryCloseAsync).</summary>
 		public event EventHandler<DeactivationEventArgs> Deactivated;
@@ -65,9 +66,9 @@ namespace Caliburn.Micro
 			if (IsActive)
 				return;
 
-			if (!IsInitialized)
+			if (!_isInitialized)
 			{
-				IsInitialized = true;
+				_isInitialized = true;
 				await OnInitializeAsync(cancellationToken);
 			}
 

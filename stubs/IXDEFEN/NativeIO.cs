@@ -102,23 +102,23 @@ namespace IXDEFEN.NativeIO
 		{
 			if (ioControlCode == GET_HOTPLUG_INFO)
 			{
-				Get(output, 8, HotplugFields);
-				Marshal.WriteInt32(output.Pointer, 8);
+				Get(output, HotplugFields);
+				Marshal.WriteInt32(output.Pointer, output.Size);
 			}
 			else if (ioControlCode == SET_HOTPLUG_INFO)
 				Set(input, HotplugFields);
 			else if (ioControlCode == GET_CACHE_INFORMATION)
-				Get(output, 24, CacheFields);
+				Get(output, CacheFields);
 			else if (ioControlCode == SET_CACHE_INFORMATION)
 				Set(input, CacheFields);
 			else
 				throw new Win32Exception(1);
 		}
 
-		private void Get(HGlobal output, int size, (int Offset, string Attribute)[] fields)
+		private void Get(HGlobal output, (int Offset, string Attribute)[] fields)
 		{
 			var disk = FindDisk(_file.Root, _path) ?? throw new Win32Exception(2);
-			for (var i = 0; i < size; i++)
+			for (var i = 0; i < output.Size; i++)
 				Marshal.WriteByte(output.Pointer, i, 0);
 			foreach (var field in fields)
 				Marshal.WriteByte(output.Pointer, field.Offset, (byte)((bool?)disk.Attribute(field.Attribute) == true ? 1 : 0));

@@ -168,7 +168,6 @@ namespace IXDEFEN.Devices
 
 		public override bool Equals(object obj) => obj is Device other && string.Equals(InstanceID, other.InstanceID, StringComparison.OrdinalIgnoreCase);
 		public override int GetHashCode() => StringComparer.OrdinalIgnoreCase.GetHashCode(InstanceID);
-		public override string ToString() => InstanceID;
 	}
 
 	internal class DeviceInterface : IDeviceInterface
@@ -183,9 +182,6 @@ namespace IXDEFEN.Devices
 		public IDevice Device { get; }
 		public IDeviceClass Class { get; }
 		public string FilePath { get; }
-
-		public override bool Equals(object obj) => obj is DeviceInterface other && string.Equals(FilePath, other.FilePath, StringComparison.OrdinalIgnoreCase);
-		public override int GetHashCode() => StringComparer.OrdinalIgnoreCase.GetHashCode(FilePath);
 	}
 
 	/// <summary>A device's properties: &lt;Property Key="DEVPKEY_..." Value="..."/&gt; children of its element.

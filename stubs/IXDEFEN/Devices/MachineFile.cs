@@ -10,6 +10,7 @@ namespace IXDEFEN.Devices
 {
 	internal class MachineFile
 	{
+		private static readonly object Changes = new object();
 		private string _text;
 		private XDocument _document;
 
@@ -42,7 +43,7 @@ namespace IXDEFEN.Devices
 		public void Change(Action<XElement> change)
 		{
 			// One change at a time in this process, each on the file as it is now.
-			lock (typeof(MachineFile))
+			lock (Changes)
 			lock (this)
 			{
 				change(Root);

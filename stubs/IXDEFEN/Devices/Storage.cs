@@ -137,7 +137,6 @@ namespace IXDEFEN.Devices.Storage.PhysicalDisks
 
 		public override bool Equals(object obj) => obj is Disk other && _device.Equals(other._device);
 		public override int GetHashCode() => _device.GetHashCode();
-		public override string ToString() => FriendlyName;
 	}
 
 	internal class Volume : IVolume
@@ -164,6 +163,5 @@ namespace IXDEFEN.Devices.Storage.PhysicalDisks
 
 		public override bool Equals(object obj) => obj is Volume other && string.Equals(Name, other.Name, StringComparison.OrdinalIgnoreCase);
 		public override int GetHashCode() => StringComparer.OrdinalIgnoreCase.GetHashCode(Name);
-		public override string ToString() => FriendlyName;
 	}
 }

@@ -94,7 +94,7 @@ namespace IXDEFEN.Devices
 		}
 
 		public IEnumerable<IDevice> GetMembersOfClass(IDeviceClass deviceClass) => _file.Root.Descendants("Device")
-			.Where(e => e.Attribute("Class") != null && MachineFile.ParseGuid((string)e.Attribute("Class")) == deviceClass.ClassGuid)
+			.Where(e => MachineFile.IsOfClass(e, deviceClass.ClassGuid))
 			.Select(e => new Device(_file, e)).ToList();
 	}
 
@@ -110,7 +110,7 @@ namespace IXDEFEN.Devices
 
 		public bool TryGet(Guid classGuid, out IDeviceClass deviceClass)
 		{
-			var found = _file.Root.Descendants("Device").Any(e => e.Attribute("Class") != null && MachineFile.ParseGuid((string)e.Attribute("Class")) == classGuid);
+			var found = _file.Root.Descendants("Device").Any(e => MachineFile.IsOfClass(e, classGuid));
 			deviceClass = found ? new DeviceClass(classGuid) : null;
 			return found;
 		}
@@ -161,7 +161,7 @@ namespace IXDEFEN.Devices
 
 		public bool TryGetInterface(Guid interfaceClassGuid, out IDeviceInterface deviceInterface)
 		{
-			var element = Element.Elements("Interface").FirstOrDefault(e => MachineFile.ParseGuid((string)e.Attribute("Class")) == interfaceClassGuid);
+			var element = Element.Elements("Interface").FirstOrDefault(e => MachineFile.IsOfClass(e, interfaceClassGuid));
 			deviceInterface = element == null ? null : new DeviceInterface(this, element);
 			return deviceInterface != null;
 		}

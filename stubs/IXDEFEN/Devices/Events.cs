@@ -115,11 +115,9 @@ namespace IXDEFEN.Devices
 
 		private protected override void Compare(XElement before, XElement after)
 		{
-			foreach (var element in Missing(after, before, "Interface", e => (string)e.Attribute("Path")).Where(IsOfClass))
+			foreach (var element in Missing(after, before, "Interface", e => (string)e.Attribute("Path")).Where(e => MachineFile.IsOfClass(e, _interfaceClassGuid)))
 				DeviceInterfaceArrived?.Invoke(this, new DeviceInterfaceEventArgs(new DeviceInterface(new Device(File, element.Parent), element)));
 		}
-
-		private bool IsOfClass(XElement element) => MachineFile.ParseGuid((string)element.Attribute("Class")) == _interfaceClassGuid;
 	}
 }
 

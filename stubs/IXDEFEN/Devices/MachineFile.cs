@@ -66,6 +66,10 @@ namespace IXDEFEN.Devices
 			Guid.TryParse(value, out var guid) ? guid
 			: (Guid)(typeof(DeviceClasses).GetField(value) ?? typeof(DeviceInterfaceClasses).GetField(value)).GetValue(null);
 
+		/// <summary>Whether a device's or an interface's element names the class given.</summary>
+		public static bool IsOfClass(XElement element, Guid classGuid) =>
+			element.Attribute("Class") != null && ParseGuid((string)element.Attribute("Class")) == classGuid;
+
 		private string ReadText()
 		{
 			for (var attempt = 0; ; attempt++)

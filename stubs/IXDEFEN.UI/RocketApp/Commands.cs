@@ -1,6 +1,7 @@
 // Stand-in for the maker's IXDEFEN.RocketApp library: commands for views.
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Windows.Input;
 
 namespace IXDEFEN.RocketApp.Commands
@@ -28,7 +29,7 @@ namespace IXDEFEN.RocketApp.Commands
 		public override void Execute(object parameter) => _execute();
 	}
 
-	/// <summary>Starts the named program.</summary>
+	/// <summary>Starts the named program from the main program's folder.</summary>
 	public class StartProcessCommand : CommandBase
 	{
 		private readonly string _fileName;
@@ -40,6 +41,6 @@ namespace IXDEFEN.RocketApp.Commands
 
 		public override bool CanExecute(object parameter) => true;
 
-		public override void Execute(object parameter) => Process.Start(_fileName);
+		public override void Execute(object parameter) => Process.Start(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, _fileName + ".exe"));
 	}
 }

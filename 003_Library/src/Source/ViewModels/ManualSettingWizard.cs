@@ -105,7 +105,12 @@ namespace PerformanceSettingsUI.ViewModels
 						                     WindowStyle = ProcessWindowStyle.Hidden
 					                     };
 
-					          Process.Start( info);
+					          using ( var process = Process.Start( info))
+					          {
+						          process.WaitForExit();
+						          if ( process.ExitCode != 0)
+							          throw new InvalidOperationException( string.Format( "{0} exited with code {1}.", Path.GetFileName( modulePath), process.ExitCode));
+					          }
 				          }
 			          }).ContinueWith( task =>
 			                           {
@@ -195,7 +200,12 @@ namespace PerformanceSettingsUI.ViewModels
 		{
 			_wizard.IsBusy = true;
 
-			Task.Run( () => UpdateProperties()).ContinueWith( t => _wizard.IsBusy = false);
+			Task.Run( () => UpdateProperties()).ContinueWith( t =>
+			                                               {
+				                                               _wizard.IsBusy = false;
+				                                               if ( t.Status == TaskStatus.Faulted)
+					                                               OnUIThread( () => _context.Navigator.NavigateTo( new ErrorPageViewModel( _storageItem, t.Exception.Unwrap())));
+			                                               });
 		}
 
 		private void UpdateProperties()

@@ -99,7 +99,7 @@ namespace StorageItems
                     .Where(d => d.Class?.ClassGuid == DeviceClasses.GUID_DEVCLASS_DISKDRIVE).Any())
                 {
                     storageItem = new DaldeNortorageItem(_deviceProvider, _storageProvider, device);
-                    _storageItems.Add(storageItem);
+                    if (!_storageItems.Add(storageItem)) return;
                 }
             }
 
@@ -135,7 +135,7 @@ namespace StorageItems
                 if (_groupByEnclosure && IsInAnyEnclosure(disk)) { return; }
 
                 storageItem = new SingleDiskStorageItem(disk);
-                _storageItems.Add(storageItem);
+                if (!_storageItems.Add(storageItem)) return;
             }
             if (storageItem != null)
             {

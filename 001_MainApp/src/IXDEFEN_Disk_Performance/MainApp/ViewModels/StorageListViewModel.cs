@@ -72,7 +72,7 @@ namespace MainApp.ViewModels
             if (this.ContainsStorageItem(message.StorageItem))
                 return Task.CompletedTask;
 
-            if (message.StorageItem.Disks.Any(d => !SupportedDisksHelper.IsDiskSupported(d)))
+            if (!message.StorageItem.Disks.Any(d => SupportedDisksHelper.IsDiskSupported(d)))
                 return Task.CompletedTask;
 
             return Task.Run(() =>

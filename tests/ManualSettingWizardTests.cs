@@ -56,7 +56,7 @@ namespace DiskPerformance.Tests
 			Assert.IsType<ProgressPageViewModel>(wizard.CurrentPage);
 			Machine.Eventually(() => !wizard.IsActive);
 			Assert.False(_machine.IsHotplug(Machine.UsbDisk));
-			Assert.Equal(PerformanceSetting.BetterPerformance, item.GetPeformanceSetting());
+			Assert.Equal(PerformanceSetting.BetterPerformance, item.GetPerformanceSetting());
 			Machine.Eventually(() => _published != null);
 			Assert.Same(item, _published.StorageItem);
 		}

@@ -32,11 +32,11 @@ namespace DiskPerformance.Tests
 			Assert.Equal(new[] { "Bay 1", "Bay 2" }, dock.Slots.Select(s => s.Name));
 			Assert.Equal(new[] { 3, 4 }, dock.Disks.Select(d => d.DeviceNumber).OrderBy(n => n));
 			Assert.Equal(new[] { 0, 1, 2 }, items.Where(i => !i.Slots.Any()).Select(i => i.Disks.Single().DeviceNumber).OrderBy(n => n));
-			Assert.Equal(PerformanceSetting.BetterPerformance, items.Single(i => i.FriendlyName == "Samsung SSD 860 EVO 500GB").GetPeformanceSetting());
+			Assert.Equal(PerformanceSetting.BetterPerformance, items.Single(i => i.FriendlyName == "Samsung SSD 860 EVO 500GB").GetPerformanceSetting());
 
-			Assert.Equal(PerformanceSetting.QuickerRemoval, dock.GetPeformanceSetting());
+			Assert.Equal(PerformanceSetting.QuickerRemoval, dock.GetPerformanceSetting());
 			DiskPerformanceSettingsService.SetValue(Machine.DiskInterface(Bay2Disk), PerformanceSetting.BetterPerformance, "IXDEFEN Disk Performance", false);
-			Assert.Equal(PerformanceSetting.Undefined, dock.GetPeformanceSetting());
+			Assert.Equal(PerformanceSetting.Undefined, dock.GetPerformanceSetting());
 		}
 
 		[Fact]

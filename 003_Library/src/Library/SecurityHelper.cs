@@ -4,7 +4,7 @@ namespace PerformanceSettingsUI.Library
 {
 	internal static class SecurityHelper
 	{
-		public static bool DoesCurrentUserHaveAdminPriviliges
+		public static bool DoesCurrentUserHaveAdminPrivileges
 		{
 			get
 			{

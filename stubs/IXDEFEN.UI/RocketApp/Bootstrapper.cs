@@ -120,7 +120,7 @@ namespace IXDEFEN.RocketApp
 			_assemblies.Add(application.GetType().Assembly);
 		}
 
-		public Bootstrapper CongigureSingletonApp(SingletonAppScope scope)
+		public Bootstrapper ConfigureSingletonApp(SingletonAppScope scope)
 		{
 			_singletonMutex = new Mutex(true, @"Local\" + _application.GetType().Assembly.GetName().Name, out var createdNew);
 			_isSecondInstance = !createdNew;

@@ -21,7 +21,7 @@ namespace MainApp
 		{
 			base.OnStartup( e );
 
-			new Bootstrapper(this, e).CongigureSingletonApp(SingletonAppScope.Mutex)
+			new Bootstrapper(this, e).ConfigureSingletonApp(SingletonAppScope.Mutex)
 				.ConfigureContainer( container =>
 				{
 					container

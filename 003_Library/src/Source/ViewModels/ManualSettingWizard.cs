@@ -84,7 +84,7 @@ namespace PerformanceSettingsUI.ViewModels
 		{
 			Task.Run( () =>
 			          {
-				          if ( SecurityHelper.DoesCurrentUserHaveAdminPriviliges)
+				          if ( SecurityHelper.DoesCurrentUserHaveAdminPrivileges)
 				          {
 					          foreach ( var disk in _storageItem.Disks)
 					          {
@@ -210,7 +210,7 @@ namespace PerformanceSettingsUI.ViewModels
 
 		private void UpdateProperties()
 		{
-			var currentSetting = _storageItem.GetPeformanceSetting();
+			var currentSetting = _storageItem.GetPerformanceSetting();
 			switch ( currentSetting)
 			{
 				case PerformanceSetting.BetterPerformance:

@@ -8,7 +8,7 @@ namespace StorageItems
     public interface IStorageItem
     {
         string FriendlyName { get; }
-        PerformanceSetting GetPeformanceSetting();
+        PerformanceSetting GetPerformanceSetting();
         IEnumerable<IDisk> Disks { get; }
         IEnumerable<ISlot> Slots { get; }
         System.Uri IconUri { get; }

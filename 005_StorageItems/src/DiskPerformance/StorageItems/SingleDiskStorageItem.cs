@@ -19,7 +19,7 @@ namespace StorageItems
         public IEnumerable<IDisk> Disks => new[] { _disk };
         public IEnumerable<ISlot> Slots => Array.Empty<ISlot>();
 
-        public PerformanceSetting GetPeformanceSetting() => DiskPerformanceSettingsService.GetValue(_disk.DeviceInterface);
+        public PerformanceSetting GetPerformanceSetting() => DiskPerformanceSettingsService.GetValue(_disk.DeviceInterface);
 
         public override string ToString() => _disk.FriendlyName;
         public override int GetHashCode() => _disk.GetHashCode();

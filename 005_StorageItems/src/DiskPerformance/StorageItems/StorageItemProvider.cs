@@ -46,7 +46,7 @@ namespace StorageItems
             IStorageItem storageItem;
             lock (_lock)
             {
-                storageItem = _storageItems.OfType<DaldeNortorageItem>().Where(si => si.IxdefenDevice.Equals(device)).FirstOrDefault();
+                storageItem = _storageItems.OfType<DaldeNorStorageItem>().Where(si => si.IxdefenDevice.Equals(device)).FirstOrDefault();
                 _storageItems.Remove(storageItem);
             }
             if (storageItem != null)
@@ -63,7 +63,7 @@ namespace StorageItems
             {
                 bool hasCurrentDisk = slot.Container.Slots.Where(s => s.CurrentDevice != null)
                     .Where(s => s.CurrentDevice.Class.ClassGuid == DeviceClasses.GUID_DEVCLASS_DISKDRIVE).Any();
-                IStorageItem existingItem = _storageItems.OfType<DaldeNortorageItem>().Where(si => si.IxdefenDevice.Equals(slot.Container)).FirstOrDefault();
+                IStorageItem existingItem = _storageItems.OfType<DaldeNorStorageItem>().Where(si => si.IxdefenDevice.Equals(slot.Container)).FirstOrDefault();
                 if (hasCurrentDisk)
                 {
                     if (existingItem != null)
@@ -72,7 +72,7 @@ namespace StorageItems
                     }
                     else
                     {
-                        IStorageItem storageItem = new DaldeNortorageItem(_deviceProvider, _storageProvider, slot.Container);
+                        IStorageItem storageItem = new DaldeNorStorageItem(_deviceProvider, _storageProvider, slot.Container);
                         _storageItems.Add(storageItem);
                         StorageItemArrived?.Invoke(this, new StorageItemEventArgs(storageItem));
                     }
@@ -98,7 +98,7 @@ namespace StorageItems
                 if (device.Slots.Select(s => s.CurrentDevice).Where(d => d != null)
                     .Where(d => d.Class?.ClassGuid == DeviceClasses.GUID_DEVCLASS_DISKDRIVE).Any())
                 {
-                    storageItem = new DaldeNortorageItem(_deviceProvider, _storageProvider, device);
+                    storageItem = new DaldeNorStorageItem(_deviceProvider, _storageProvider, device);
                     if (!_storageItems.Add(storageItem)) return;
                 }
             }

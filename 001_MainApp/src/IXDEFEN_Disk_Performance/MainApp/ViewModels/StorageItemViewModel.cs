@@ -180,7 +180,7 @@ namespace MainApp.ViewModels
         {
             try
             {
-                var setting = this.StorageItem.GetPeformanceSetting();
+                var setting = this.StorageItem.GetPerformanceSetting();
 
                 if (setting == PerformanceSetting.BetterPerformance)
                     this.CurrentSetting = "Better performance";

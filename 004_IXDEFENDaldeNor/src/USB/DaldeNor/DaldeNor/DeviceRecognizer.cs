@@ -145,7 +145,7 @@ namespace IXDEFEN.DaldeNor
 
                         break;
                     case "Target":
-                        if (!DoesMatchTaget(device, TargetAddress.ParseXmlValue(attribute.Value)))
+                        if (!DoesMatchTarget(device, TargetAddress.ParseXmlValue(attribute.Value)))
                             return false;
 
                         break;
@@ -159,7 +159,7 @@ namespace IXDEFEN.DaldeNor
             return true;
         }
 
-        private static bool DoesMatchTaget(IDevice device, TargetAddress requiredValue)
+        private static bool DoesMatchTarget(IDevice device, TargetAddress requiredValue)
         {
             if (!device.Properties.TryGetValue(PropertyKeys.DEVPKEY_Device_LocationInfo, out string locationInfo))
                 return false;

@@ -8,12 +8,12 @@ using System.Linq;
 
 namespace StorageItems
 {
-    class DaldeNortorageItem : IStorageItem
+    class DaldeNorStorageItem : IStorageItem
     {
         private readonly IDeviceProvider _deviceProvider;
         private readonly IStorageProvider _storageProvider;
 
-        public DaldeNortorageItem(IDeviceProvider deviceProvider, IStorageProvider storageProvider, IIxdefenDevice ixdefenDevice)
+        public DaldeNorStorageItem(IDeviceProvider deviceProvider, IStorageProvider storageProvider, IIxdefenDevice ixdefenDevice)
         {
             _deviceProvider = deviceProvider;
             _storageProvider = storageProvider;
@@ -45,7 +45,7 @@ namespace StorageItems
             }
         }
 
-        public PerformanceSetting GetPeformanceSetting()
+        public PerformanceSetting GetPerformanceSetting()
         {
             var settings = Slots.Select(s => s.CurrentDevice).Where(d => d != null)
                 .Where(d => d.Class?.ClassGuid == DeviceClasses.GUID_DEVCLASS_DISKDRIVE)
@@ -59,7 +59,7 @@ namespace StorageItems
 
         public override string ToString() => IxdefenDevice.ToString();
         public override int GetHashCode() => IxdefenDevice.GetHashCode();
-        public override bool Equals(object obj) => IxdefenDevice.Equals((obj as DaldeNortorageItem)?.IxdefenDevice);
+        public override bool Equals(object obj) => IxdefenDevice.Equals((obj as DaldeNorStorageItem)?.IxdefenDevice);
         public Uri IconUri => new Uri(this.IxdefenDevice.IconUri ?? "pack://application:,,,/StorageItems;component/Resources/DiskIcon.png");
     }
 }

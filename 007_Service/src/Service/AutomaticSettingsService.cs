@@ -23,7 +23,7 @@ namespace ServiceApp.Services
 
 		private void OnDiskInterfaceArrived(IDeviceInterface deviceInterface)
 		{
-			// Call within a separate thread to return as quickly as possible (ensures that IPCAT will not be 
+			// Call within a separate thread to return as quickly as possible (ensures that the device interface events source will not be 
 			// blocked if another device interface is arrived).
 			Task.Run(() =>
 			{

@@ -30,10 +30,10 @@ namespace MainApp.Services
         {
             try
             {
-                var eventVotingQuery = new EventLogQuery("Application", PathType.LogName,
+                var eventLogQuery = new EventLogQuery("Application", PathType.LogName,
                     $"*[System[Provider[@Name='{ConsoleAppEventSource.Name}' or @Name='{ServiceAppEventSource.Name}']]]");
 
-                _applicationEventLogWatcher = new EventLogWatcher(eventVotingQuery);
+                _applicationEventLogWatcher = new EventLogWatcher(eventLogQuery);
                 _applicationEventLogWatcher.EventRecordWritten += EventLogWatcher_EventRecordWritten;
                 _applicationEventLogWatcher.Enabled = true;
             }

@@ -193,7 +193,7 @@ namespace MainApp.ViewModels
             }
         }
 
-        #region handling extrenal messages
+        #region handling external messages
 
         public Task HandleAsync(PerformanceSettingChanged message, CancellationToken cancellationToken)
         {

@@ -104,19 +104,19 @@ namespace MainApp.ViewModels
 
         #region Handling Disk message updates
         /// <summary>
-        /// When a DiskPerformanceSettingChangedExternally message occurs. This method will get called and we'll run check the 
-        /// performance of the StorageItem's VM that it is sues to update itself, if it has changed at this time.
+        /// When a DiskPerformanceSettingChangedExternally message occurs. This method will get called and we'll check the 
+        /// performance setting of the StorageItem's VM that it concerns, which updates itself if it has changed.
         /// </summary>
         /// <param name="message"></param>
         /// <param name="cancellationToken"></param>
         /// <returns></returns>
         public Task HandleAsync(DiskPerformanceSettingChangedExternally message, CancellationToken cancellationToken)
         {
-            var csItem = this.Items.Where(si => si.StorageItem.Disks.Any(d => d.DeviceInterface.Device.InstanceID.Equals(message.DeviceID, StringComparison.InvariantCultureIgnoreCase))).FirstOrDefault();
+            var itemViewModel = this.Items.Where(si => si.StorageItem.Disks.Any(d => d.DeviceInterface.Device.InstanceID.Equals(message.DeviceID, StringComparison.InvariantCultureIgnoreCase))).FirstOrDefault();
 
-            if (csItem != null)
+            if (itemViewModel != null)
             {
-                Task.Run(() => csItem.RefreshSetting());
+                Task.Run(() => itemViewModel.RefreshSetting());
             }
 
             return Task.CompletedTask;

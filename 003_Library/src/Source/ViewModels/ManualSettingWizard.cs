@@ -88,7 +88,7 @@ namespace PerformanceSettingsUI.ViewModels
 				          {
 					          foreach ( var disk in _storageItem.Disks)
 					          {
-						          DiskPerformanceSettingsService.SetValue( disk.DeviceInterface, _performanceSetting, "IXDEFEN Disk Performance", false);
+						          DiskPerformanceSettingsService.SetValue( disk.DeviceInterface, _performanceSetting, EventLogs.MainAppEventSource.Name, false);
 					          }
 				          }
 				          else

@@ -61,7 +61,7 @@ namespace ConsoleApp
                         Core.DiskPerformanceSettingsService.SetValue(
                             deviceInterface,
                             setting,
-                            "IXDEFEN Disk Performance Console",
+                            EventLogs.ConsoleAppEventSource.Name,
                             false);
                     }
                 }
